@@ -1,0 +1,17 @@
+/// <summary>
+/// Numbered from zero, so JANUARY is 0 and DECEMBER is 11.
+/// </summary>
+public enum AndroidMonth {
+	JANUARY,
+	FEBRUARY,
+	MARCH,
+	APRIL,
+	MAY,
+	JUNE,
+	JULY,
+	AUGUST,
+	SEPTEMBER,
+	OCTOBER,
+	NOVEMBER,
+	DECEMBER
+}
