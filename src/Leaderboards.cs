@@ -117,6 +117,7 @@ public class Leaderboards : Singleton<Leaderboards> {
             GameCenterManager.dispatcher.addEventListener("game_center_leader_board_score_loaded", OnGameCenterLeaderboardScoreLoaded);
             GameCenterManager.OnPlayerScoreLoaded += OnGameCenterPlayerScoreLoaded;
             GameCenterManager.OnAuthFinished += OnGameCenterAuthFinished;
+            GameCenterManager.OnScoreSubmitted += OnGameCenterScoreSubmited;
             GameCenterManager.init();
         }
     }

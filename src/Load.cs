@@ -17,8 +17,8 @@ public class Load : MonoBehaviour
 	private float loadTimeout = 30.0f;
 	private float requestTimeout;
 	private float requestStartTime;
-	private string splitUrl = "http://www.EvroTia.com/Slices/{0}/Configuration/Split.cfg";
-	private string host = "http://www.EvroTia.com/";
+	public string splitUrl = "http://www.EvroTia.com/Slices/{0}/Configuration/Split.cfg";
+	public string host = "http://www.EvroTia.com/";
 	private bool loadConfig;
 	private bool aborted;
 	private bool done;
