@@ -70,6 +70,19 @@ public static class Game
 		return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 	}
 
+	public static void Set(object target, string field, object value)
+	{
+		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
+	}
+
+	/// <summary>A dictionary read from typed JSON, as the config files hold it.</summary>
+	public static Dictionary Json(string json)
+	{
+		Dictionary dictionary = new Dictionary();
+		Assert.True(dictionary.TryParse(json.Replace('\'', '"')));
+		return dictionary;
+	}
+
 	/// <summary>Writes the config host's files with Load's own authoring methods, with the given
 	/// host baked into the URLs, under folder/Slices/1.0.1/Configuration/.</summary>
 	public static string WriteConfigFiles(string host, string folder)
@@ -123,6 +136,7 @@ public sealed class FileHost : IDisposable
 			try { context = await listener.GetContextAsync(); }
 			catch (Exception) { return; }
 			string path = Path.Combine(folder, context.Request.Url.AbsolutePath.TrimStart('/'));
+			if (path.EndsWith("slow")) await Task.Delay(3000);
 			if (File.Exists(path))
 			{
 				byte[] bytes = File.ReadAllBytes(path);
