@@ -26,7 +26,7 @@ public class ConfigurationTests
 		Assert.Equal(Color.grey, configuration.HeroColor);
 		Assert.Equal(5, configuration.AdMobInterstitialInterval);
 
-		ObscuredPrefs.DeleteKey(InAppPurchases.PRODUCT_REMOVE_ADS);
+		Game.ForgetPurchase();
 		ObscuredPrefs.SetInt("LEADERBOARD_BEST", Leaderboards.Instance.Best);
 		ObscuredPrefs.SetInt("LEADERBOARD_GAMES_PLAYED", Leaderboards.Instance.GamesPlayed);
 		configuration.ClearAndImport(new Dictionary());

@@ -75,6 +75,16 @@ public static class Game
 		target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 	}
 
+	/// <summary>Takes the test purchase back, also from the backup Configuration keeps for its
+	/// next version wipe.</summary>
+	public static void ForgetPurchase()
+	{
+		ObscuredPrefs.DeleteKey(InAppPurchases.PRODUCT_REMOVE_ADS);
+		object backup = Field<object>(Configuration.Instance, "backup");
+		backup.GetType().GetField("boughtRemoveAds").SetValue(backup, null);
+		Set(Configuration.Instance, "backup", backup);
+	}
+
 	/// <summary>A dictionary read from typed JSON, as the config files hold it.</summary>
 	public static Dictionary Json(string json)
 	{

@@ -58,11 +58,11 @@ public class MenuTests
 		Assert.True(home.logo.activeSelf);
 		Assert.True(home.leaderboardButton.gameObject.activeSelf);
 
-		Game.Set(leaderboards, "best", best);
-		leaderboards.SubmitScore(0);
+		Game.Set(leaderboards, "best", (ObscuredInt)System.Math.Max(best, 5));
+		leaderboards.SubmitScore(3);
 		home = Reload();
 		Assert.True(home.scoreboard.activeSelf);
-		Assert.Equal("0", home.scoreText.text);
+		Assert.Equal("3", home.scoreText.text);
 		Assert.True(home.gameOverText.gameObject.activeSelf);
 		Assert.False(home.bestScoreText.gameObject.activeSelf);
 		Assert.True(home.shareButton.gameObject.activeSelf);
@@ -164,7 +164,7 @@ public class MenuTests
 		finally
 		{
 			NativeStore.AnswerPaid(false);
-			ObscuredPrefs.DeleteKey(InAppPurchases.PRODUCT_REMOVE_ADS);
+			Game.ForgetPurchase();
 			Game.Set(ads, "adPixels", adPixels);
 			ads.gameObject.SetActive(true);
 		}
