@@ -18,6 +18,9 @@ public static class Game
 	public static readonly string Root = Path.Combine(Path.GetTempPath(), "game-tests-" + Environment.ProcessId);
 	public static readonly List<string> Log = new List<string>();
 
+	[System.Runtime.CompilerServices.ModuleInitializer]
+	internal static void Initialize() { }
+
 	static Game()
 	{
 		Application.persistentDataPath = Path.Combine(Root, "data");
