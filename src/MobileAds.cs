@@ -58,7 +58,7 @@ public class MobileAds : Singleton<MobileAds> {
             }
         }
 
-        gameId = Configuration.Instance.UnityAdGameIdAndroid;
+        gameId = (Application.platform == RuntimePlatform.Android) ? Configuration.Instance.UnityAdGameIdAndroid : Configuration.Instance.UnityAdGameIdApple;
 
         // UNITY ADS
         if (UnityEngine.Advertisements.Advertisement.isSupported) {

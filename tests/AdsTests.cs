@@ -28,7 +28,10 @@ public class AdsTests
 	{
 		Game.Start();
 		ObscuredPrefs.DeleteKey("GoogleMobileAdsSmartBannerHeight");
+		Application.platform = RuntimePlatform.IPhonePlayer;
+		Game.Log.Clear();
 		MobileAds ads = Woken(1080, 1920, 480);
+		Assert.True(Game.Logged("UnityAds: initialised with game id YOUR_UNITY_ADS_GAME_ID_APPLE"));
 		Assert.Equal(150, ads.AdPixels.y);
 		RectTransform panel = (RectTransform)ads.backgroundPanel.transform;
 		Assert.Equal(Color.black, ads.backgroundPanel.GetComponent<Image>().color);
