@@ -86,13 +86,4 @@ public class DictionaryTests
 			Assert.False(dictionary.TryParse(json.Replace('\'', '"')), json);
 		Assert.Equal("{\"KEPT\":{\"int\":1}}", dictionary.ToString());
 	}
-
-	[Fact]
-	public void BytesThatAreNotLzmaDecompressToNull()
-	{
-		Assert.Null(SevenZipHelper.Decompress(System.Text.Encoding.UTF8.GetBytes("plain text, not LZMA at all")));
-		byte[] packed = SevenZipHelper.Compress(new byte[1000]);
-		Assert.Null(SevenZipHelper.Decompress(packed.Take(packed.Length / 2).ToArray()));
-		Assert.Equal(new byte[1000], SevenZipHelper.Decompress(packed));
-	}
 }

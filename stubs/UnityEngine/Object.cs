@@ -36,8 +36,6 @@ namespace UnityEngine
 			found.CopyTo(result);
 			return result;
 		}
-
-		public override string ToString() { return name + " (" + GetType().Name + ")"; }
 	}
 
 	public sealed class GameObject : Object

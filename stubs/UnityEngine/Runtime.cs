@@ -104,7 +104,6 @@ namespace UnityEngine
 
 	public class Renderer : Component
 	{
-		public bool enabled = true;
 		public Material sharedMaterial;
 	}
 
@@ -188,7 +187,6 @@ namespace UnityEngine
 	public class AudioSource : Behaviour
 	{
 		public bool mute;
-		public AudioClip clip;
 
 		public bool isPlaying { get { return false; } }
 

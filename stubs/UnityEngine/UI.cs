@@ -38,7 +38,6 @@ namespace UnityEngine.UI
 		public Color normalColor;
 		public Color highlightedColor;
 		public Color pressedColor;
-		public Color disabledColor;
 
 		public static ColorBlock defaultColorBlock
 		{
@@ -48,8 +47,7 @@ namespace UnityEngine.UI
 				{
 					normalColor = new Color(1, 1, 1, 1),
 					highlightedColor = new Color(245 / 255f, 245 / 255f, 245 / 255f, 1),
-					pressedColor = new Color(200 / 255f, 200 / 255f, 200 / 255f, 1),
-					disabledColor = new Color(200 / 255f, 200 / 255f, 200 / 255f, 128 / 255f)
+					pressedColor = new Color(200 / 255f, 200 / 255f, 200 / 255f, 1)
 				};
 			}
 		}
