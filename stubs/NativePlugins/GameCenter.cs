@@ -27,9 +27,9 @@ public class ISN_PlayerScoreLoadedResult : ISN_Result
 	public GCScore loadedScore { get; private set; }
 }
 
-public enum GCBoardTimeSpan { TODAY, WEEK, ALL_TIME }
+public enum GCBoardTimeSpan { ALL_TIME }
 
-public enum GCCollectionType { GLOBAL, FRIENDS }
+public enum GCCollectionType { GLOBAL }
 
 public static class GameCenterManager
 {

@@ -4,9 +4,9 @@ using UnityEngine;
 
 namespace TMPro
 {
-	public enum AlignmentTypes { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+	public enum AlignmentTypes { TopLeft, Center }
 
-	public enum AnchorPositions { TopLeft, Top, TopRight, Left, Center, Right, BottomLeft, Bottom, BottomRight }
+	public enum AnchorPositions { TopLeft, TopRight, BottomLeft, BottomRight }
 
 	public class TextMeshPro : MonoBehaviour
 	{

@@ -8,7 +8,7 @@ namespace UnityEngine.Advertisements
 
 	public static class Advertisement
 	{
-		public enum DebugLevel { None, Error, Warning, Info, Debug }
+		public enum DebugLevel { None, Info }
 
 		static bool initialized;
 

@@ -10,7 +10,7 @@ using BigGustave;
 
 namespace UnityEngine
 {
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
+	public enum CameraClearFlags { Skybox = 1, SolidColor = 2 }
 
 	public class Camera : Behaviour
 	{
@@ -50,9 +50,9 @@ namespace UnityEngine
 
 	public enum TextureFormat { RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 
-	public enum RenderTextureFormat { ARGB32 = 0, Default = 7 }
+	public enum RenderTextureFormat { ARGB32 = 0 }
 
-	public enum RenderTextureReadWrite { Default, Linear, sRGB }
+	public enum RenderTextureReadWrite { Default }
 
 	public class RenderTexture : Object
 	{

@@ -8,7 +8,7 @@ using System.IO;
 
 namespace UnityEngine
 {
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxEditor = 16 }
+	public enum RuntimePlatform { OSXEditor = 0, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxEditor = 16 }
 
 	public static class Application
 	{
@@ -132,17 +132,14 @@ namespace UnityEngine
 		public bool isKinematic;
 		public float mass = 1;
 		public Vector2 velocity;
-		public float angularVelocity;
 
 		public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
 		{
 			velocity += force * ((mode == ForceMode2D.Impulse ? 1 : Time.deltaTime) / mass);
 		}
 
-		public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force)
-		{
-			angularVelocity += torque * (mode == ForceMode2D.Impulse ? 1 : Time.deltaTime) / mass;
-		}
+		/// <summary>Rotation is ignored.</summary>
+		public void AddTorque(float torque, ForceMode2D mode = ForceMode2D.Force) { }
 	}
 
 	public class PhysicsMaterial2D : Object { }
@@ -197,9 +194,9 @@ namespace UnityEngine
 
 	// -- Legacy GUI and canvas -----------------------------------------------------------
 
-	public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
+	public enum TextAnchor { UpperLeft = 0, MiddleCenter = 4, LowerLeft = 6 }
 
-	public enum TextAlignment { Left, Center, Right }
+	public enum TextAlignment { Left, Center }
 
 	public class GUILayer : Behaviour { }
 
@@ -210,7 +207,7 @@ namespace UnityEngine
 		public TextAlignment alignment = TextAlignment.Left;
 	}
 
-	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
+	public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera }
 
 	public class Canvas : Behaviour
 	{

@@ -68,8 +68,8 @@ namespace UnityEngine.UI
 
 	public class CanvasScaler : MonoBehaviour
 	{
-		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize, ConstantPhysicalSize }
-		public enum ScreenMatchMode { MatchWidthOrHeight, Expand, Shrink }
+		public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
+		public enum ScreenMatchMode { MatchWidthOrHeight }
 
 		public ScaleMode uiScaleMode;
 		public ScreenMatchMode screenMatchMode;
