@@ -97,9 +97,11 @@ public static class Game
 	}
 
 	/// <summary>Writes the config host's files with Load's own authoring methods, with the given
-	/// host baked into the URLs, under folder/Slices/1.0.1/Configuration/.</summary>
+	/// host baked into the URLs, under folder/Slices/1.0.1/Configuration/. They run in a started
+	/// game, whose Configuration gives the version.</summary>
 	public static string WriteConfigFiles(string host, string folder)
 	{
+		Start();
 		string previous = Application.persistentDataPath;
 		string scratch = Path.Combine(Root, "authoring-" + Guid.NewGuid());
 		Application.persistentDataPath = scratch;

@@ -66,7 +66,8 @@ public class LeaderboardTests
 		Assert.True(leaderboards.DisplayScoreboard);
 		Game.Set(leaderboards, "scoreTime", System.DateTime.UtcNow.Ticks - 61 * 10000000L);
 		Assert.False(leaderboards.DisplayScoreboard);
-		Game.Set(leaderboards, "score", (ObscuredInt)leaderboards.Best);
+		leaderboards.SubmitScore(leaderboards.Best + 1);
+		Game.Set(leaderboards, "scoreTime", System.DateTime.UtcNow.Ticks - 61 * 10000000L);
 		Assert.True(leaderboards.DisplayScoreboard);
 	}
 

@@ -33,8 +33,8 @@ public class PlayTests
 	public void TapsTurnTheBlockThroughRoomsAMisalignedDoorSlicesItAndAWallKillsIt()
 	{
 		Game.Log.Clear();
-		File.Delete(Path.Combine(Application.persistentDataPath, "Share.png"));
 		Hero hero = Play("{'CONFIGURATION_ADMOB_INTERSTITIAL_INTERVAL':{'int':1}}");
+		File.Delete(Path.Combine(Application.persistentDataPath, "Share.png"));
 		Vector3 start = hero.transform.position;
 		Game.Frames(10);
 		Assert.True(hero.transform.position.x > start.x);
