@@ -126,7 +126,9 @@ public class MenuTests
 		home.shareButtonWithText.onClick.Invoke();
 		Game.Until(() => Game.Logged("Share sheet"));
 		Assert.True(Game.Logged("Share = WithText"));
-		Assert.True(Game.Logged("Share sheet (Android) Share: " + Configuration.Instance.ShareTextAndroid.Replace("\n", "\\n") + " [image 640x" + (1136 - Mathf.RoundToInt(MobileAds.Instance.AdPixels.y)) + "]"));
+		// Social keeps the share text that its first start read.
+		Assert.True(Game.Logged("Share sheet (Android) Share: Beat that! :-p\\niOS: http"));
+		Assert.True(Game.Logged(" [image 640x" + (1136 - Mathf.RoundToInt(MobileAds.Instance.AdPixels.y)) + "]"));
 
 		File.Delete(Path.Combine(Application.persistentDataPath, "Share.png"));
 		Game.Log.Clear();
