@@ -134,14 +134,12 @@ public sealed class FileHost : IDisposable
 	public FileHost(string folder)
 	{
 		this.folder = folder;
-		Port = 20000 + Environment.ProcessId % 20000;
 		listener.Prefixes.Add(Url);
 		listener.Start();
 		Task.Run(Serve);
 	}
 
-	public int Port { get; private set; }
-	public string Url { get { return "http://127.0.0.1:" + Port + "/"; } }
+	public string Url { get { return "http://127.0.0.1:" + (20000 + Environment.ProcessId % 20000) + "/"; } }
 
 	async Task Serve()
 	{

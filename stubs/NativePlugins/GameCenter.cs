@@ -40,21 +40,15 @@ public static class GameCenterManager
 	public static event Action<ISN_PlayerScoreLoadedResult> OnPlayerScoreLoaded;
 	public static event Action<ISN_Result> OnScoreSubmitted;
 
-	/// <summary>Test hook: the next sign-in fails.</summary>
-	public static bool SignInFails;
-
 	public static bool IsInited { get; private set; }
 	public static bool IsPlayerAuthed { get; private set; }
-
-	/// <summary>Test hook: the score the server keeps for the local player.</summary>
-	public static void SetPlayerScore(string leaderboardId, long score) { scores[leaderboardId] = score; }
 
 	public static void init()
 	{
 		IsInited = true;
-		IsPlayerAuthed = !SignInFails;
-		Debug.Log("GameCenter: " + (IsPlayerAuthed ? "local player signed in" : "sign-in failed"));
-		if (OnAuthFinished != null) OnAuthFinished(new ISN_Result(IsPlayerAuthed));
+		IsPlayerAuthed = true;
+		Debug.Log("GameCenter: local player signed in");
+		if (OnAuthFinished != null) OnAuthFinished(new ISN_Result(true));
 	}
 
 	public static void reportScore(long score, string leaderboardId)

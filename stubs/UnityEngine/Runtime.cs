@@ -130,12 +130,11 @@ namespace UnityEngine
 	{
 		public float gravityScale = 1;
 		public bool isKinematic;
-		public float mass = 1;
 		public Vector2 velocity;
 
 		public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
 		{
-			velocity += force * ((mode == ForceMode2D.Impulse ? 1 : Time.deltaTime) / mass);
+			velocity += force * ((mode == ForceMode2D.Impulse ? 1 : Time.deltaTime));
 		}
 
 		/// <summary>Rotation is ignored.</summary>
