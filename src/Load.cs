@@ -103,6 +103,9 @@ public class Load : MonoBehaviour
 			}
 			else if (splitTest.Complete)
 			{
+				// A stored test that is complete sends Load back to the split for the next test; a
+				// split fetched this launch that still names a complete test has none, so Load is done.
+				done = loadConfig;
 				splitTest.Split.DeleteAll();
 				splitTest.Test.DeleteAll();
 			}
@@ -138,7 +141,7 @@ public class Load : MonoBehaviour
 
 		float wwwStart = Time.realtimeSinceStartup;
 
-		WWW www = new WWW(request);
+		using WWW www = new WWW(request);
 
 		yield return www;
 

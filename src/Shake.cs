@@ -15,10 +15,9 @@ public class Shake : MonoBehaviour {
 	}
 
 	public void ShakeIt(float duration) {
+		// The rest position is captured only when a shake starts; a call made mid-shake keeps it.
+		if (!enabled) originalLocalPosition = transform.localPosition;
 		enabled = true;
-		// The position is captured on each call. A call made mid-shake stores the offset position
-		// as the one to return to.
-		originalLocalPosition = transform.localPosition;
 		this.duration = duration;
     }
 

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using System.Text;
 using CodeStage.AntiCheat.ObscuredTypes;
 using SevenZip.Compression.LZMA;
@@ -61,6 +62,24 @@ public class StartUpTests
 				Assert.Equal(new Color(0, 0, 1, 1), Configuration.Instance.HeroColor);
 			}
 			Assert.True(Game.Logged("dictionary.TryParse failed"));
+		}
+		Configuration.Instance.ClearAndImport(new Dictionary());
+	}
+
+	[Fact]
+	public void ASplitThatNamesACompleteTestReachesTheMenuAtOnceWithTheStoredConfiguration()
+	{
+		string folder = Path.Combine(Game.Root, "complete");
+		using (FileHost host = new FileHost(folder))
+		{
+			string target = Game.WriteConfigFiles(host.Url, folder);
+			File.Copy(Path.Combine(target, "101I", "Test_Complete.cfg"), Path.Combine(target, "101I", "Test.cfg"), true);
+			Configuration.Instance.ClearAndImport(Game.Json("{'CONFIGURATION_HERO_COLOR':{'Color':[0,0,1,1]}}"));
+			ForgetSplitTest();
+			Game.Log.Clear();
+			Game.Start(host.Url);
+			Assert.Equal(2, Game.Log.Count(l => l.Contains("Load Dictionary Stats")));
+			Assert.Equal(new Color(0, 0, 1, 1), Configuration.Instance.HeroColor);
 		}
 		Configuration.Instance.ClearAndImport(new Dictionary());
 	}

@@ -5,6 +5,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Threading;
 using System.Threading.Tasks;
 using BigGustave;
 
@@ -151,11 +152,12 @@ namespace UnityEngine
 		}
 	}
 
-	public class WWW
+	public class WWW : IDisposable
 	{
 		static readonly HttpClient client = new HttpClient();
 
 		readonly string url;
+		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		volatile bool done;
 
 		public WWW(string url)
@@ -171,23 +173,26 @@ namespace UnityEngine
 
 		public void LoadImageIntoTexture(Texture2D texture) { texture.LoadPng(bytes); }
 
+		/// <summary>Releases the request: a fetch still running is cancelled.</summary>
+		public void Dispose() { cancel.Cancel(); }
+
 		async Task Fetch()
 		{
 			try
 			{
-				if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) bytes = await File.ReadAllBytesAsync(url.Substring("file://".Length));
+				if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) bytes = await File.ReadAllBytesAsync(url.Substring("file://".Length), cancel.Token);
 				else
 				{
-					using (HttpResponseMessage response = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead))
+					using (HttpResponseMessage response = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
 					{
 						if (!response.IsSuccessStatusCode) throw new HttpRequestException((int)response.StatusCode + " " + response.ReasonPhrase);
 						long total = response.Content.Headers.ContentLength ?? 0;
-						using (Stream stream = await response.Content.ReadAsStreamAsync())
+						using (Stream stream = await response.Content.ReadAsStreamAsync(cancel.Token))
 						using (MemoryStream received = new MemoryStream())
 						{
 							byte[] buffer = new byte[16384];
 							int read;
-							while ((read = await stream.ReadAsync(buffer, 0, buffer.Length)) > 0)
+							while ((read = await stream.ReadAsync(buffer, 0, buffer.Length, cancel.Token)) > 0)
 							{
 								received.Write(buffer, 0, read);
 								if (total > 0) progress = Math.Min(0.99f, (float)received.Length / total);
