@@ -5,7 +5,6 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
-using System.Threading;
 using System.Threading.Tasks;
 using BigGustave;
 
@@ -157,7 +156,6 @@ namespace UnityEngine
 		static readonly HttpClient client = new HttpClient();
 
 		readonly string url;
-		readonly CancellationTokenSource cancel = new CancellationTokenSource();
 		volatile bool done;
 
 		public WWW(string url)
@@ -173,26 +171,26 @@ namespace UnityEngine
 
 		public void LoadImageIntoTexture(Texture2D texture) { texture.LoadPng(bytes); }
 
-		/// <summary>Releases the request: a fetch still running is cancelled.</summary>
-		public void Dispose() { cancel.Cancel(); }
+		/// <summary>Nothing is held to release: each fetch already closes its response and stream.</summary>
+		public void Dispose() { }
 
 		async Task Fetch()
 		{
 			try
 			{
-				if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) bytes = await File.ReadAllBytesAsync(url.Substring("file://".Length), cancel.Token);
+				if (url.StartsWith("file://", StringComparison.OrdinalIgnoreCase)) bytes = await File.ReadAllBytesAsync(url.Substring("file://".Length));
 				else
 				{
-					using (HttpResponseMessage response = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead, cancel.Token))
+					using (HttpResponseMessage response = await client.GetAsync(url, HttpCompletionOption.ResponseHeadersRead))
 					{
 						if (!response.IsSuccessStatusCode) throw new HttpRequestException((int)response.StatusCode + " " + response.ReasonPhrase);
 						long total = response.Content.Headers.ContentLength ?? 0;
-						using (Stream stream = await response.Content.ReadAsStreamAsync(cancel.Token))
+						using (Stream stream = await response.Content.ReadAsStreamAsync())
 						using (MemoryStream received = new MemoryStream())
 						{
 							byte[] buffer = new byte[16384];
 							int read;
-							while ((read = await stream.ReadAsync(buffer, 0, buffer.Length, cancel.Token)) > 0)
+							while ((read = await stream.ReadAsync(buffer, 0, buffer.Length)) > 0)
 							{
 								received.Write(buffer, 0, read);
 								if (total > 0) progress = Math.Min(0.99f, (float)received.Length / total);
