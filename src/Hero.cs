@@ -15,7 +15,7 @@ public class Hero : MonoBehaviour {
 	/// <summary>
 	/// Kept obscured so the value submitted to the leaderboard is not a plain int in memory.
 	/// </summary>
-	private ObscuredInt score = (ObscuredInt) 0;
+	private ObscuredInt score = 0;
 
 	public float speed = 100f;
 	public Vector2 direction = Vector2.zero;
