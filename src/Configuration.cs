@@ -350,9 +350,7 @@ public class Configuration : Singleton<Configuration>
 	//creates an empty dictionary
 	public Dictionary CreateBaseConfig()
 	{
-		Dictionary dictionary = new Dictionary();
-		
-		return dictionary;
+		return new Dictionary();
 	}
 
 	private void SetDefaults()
