@@ -93,7 +93,7 @@ public class MobileAds : Singleton<MobileAds> {
         CanvasScaler canvasScaler = backgroundCanvas.AddComponent<CanvasScaler>();
         canvasScaler.uiScaleMode = CanvasScaler.ScaleMode.ScaleWithScreenSize;
         canvasScaler.screenMatchMode = CanvasScaler.ScreenMatchMode.MatchWidthOrHeight;
-        canvasScaler.referenceResolution = new Vector2(640, 1136);
+        canvasScaler.referenceResolution = Configuration.Instance.ReferencePixels;
         // A match value of 1 scales by height only, against a 1136-pixel reference.
         canvasScaler.matchWidthOrHeight = 1;
 
