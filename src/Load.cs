@@ -375,11 +375,11 @@ public class Load : MonoBehaviour
 		}
 	}
 
-	void CreateSegmentCfg(string testName, string segmentName, bool a)
+	void CreateSegmentCfg(string testName, string segmentName, bool segmentA)
 	{
 		Dictionary dictionary = Singleton<Configuration>.Instance.CreateBaseConfig();
 
-        if (a)
+        if (segmentA)
 			Segment101IA(dictionary);
 		else
 			Segment101IB(dictionary);
