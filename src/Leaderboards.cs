@@ -12,7 +12,7 @@ public class Leaderboards : Singleton<Leaderboards> {
     /// <summary>
     /// DateTime ticks are 100 ns, so one second is ten million ticks.
     /// </summary>
-    const long TICKS_PER_SECOND = 10000000L;
+    const long TICKS_PER_SECOND = TimeSpan.TicksPerSecond;
 
     public const string KEY_IS_CHEATER = "LEADERBOARD_IS_CHEATER";
     public const string KEY_SCORE_TIME = "LEADERBOARD_SCORE_TIME";

@@ -64,10 +64,10 @@ public class LeaderboardTests
 		Leaderboards leaderboards = Board();
 		leaderboards.SubmitScore(0);
 		Assert.True(leaderboards.DisplayScoreboard);
-		Game.Set(leaderboards, "scoreTime", System.DateTime.UtcNow.Ticks - 61 * 10000000L);
+		Game.Set(leaderboards, "scoreTime", System.DateTime.UtcNow.Ticks - 61 * System.TimeSpan.TicksPerSecond);
 		Assert.False(leaderboards.DisplayScoreboard);
 		leaderboards.SubmitScore(leaderboards.Best + 1);
-		Game.Set(leaderboards, "scoreTime", System.DateTime.UtcNow.Ticks - 61 * 10000000L);
+		Game.Set(leaderboards, "scoreTime", System.DateTime.UtcNow.Ticks - 61 * System.TimeSpan.TicksPerSecond);
 		Assert.True(leaderboards.DisplayScoreboard);
 	}
 
