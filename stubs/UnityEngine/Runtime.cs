@@ -134,7 +134,7 @@ namespace UnityEngine
 
 		public void AddForce(Vector2 force, ForceMode2D mode = ForceMode2D.Force)
 		{
-			velocity += force * ((mode == ForceMode2D.Impulse ? 1 : Time.deltaTime));
+			velocity += force * (mode == ForceMode2D.Impulse ? 1 : Time.deltaTime);
 		}
 
 		/// <summary>Rotation is ignored.</summary>
