@@ -48,12 +48,12 @@ public class Wall : MonoBehaviour
 		gameObject.AddComponent<Rigidbody2D>().isKinematic = true;			
 		gameObject.AddComponent<BoxCollider2D>().size = dimensions;
 		
-		GameObject cube = GameObject.CreatePrimitive(PrimitiveType.Quad);
+		GameObject quad = GameObject.CreatePrimitive(PrimitiveType.Quad);
 		// The quad's 3D MeshCollider would sit beside the 2D collider, so it is removed at once.
-		DestroyImmediate(cube.GetComponent<MeshCollider>());
-		cube.transform.parent = transform;
-		cube.transform.localPosition = Vector3.zero;
-		cube.transform.localScale = dimensions;
-		cube.renderer.sharedMaterial = material;
+		DestroyImmediate(quad.GetComponent<MeshCollider>());
+		quad.transform.parent = transform;
+		quad.transform.localPosition = Vector3.zero;
+		quad.transform.localScale = dimensions;
+		quad.renderer.sharedMaterial = material;
 	}
 }
