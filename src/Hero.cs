@@ -148,30 +148,30 @@ public class Hero : MonoBehaviour {
 	
 				// The drag is measured from the press point. It turns only when it points mainly
 				// along the exit axis, toward the exit. swiped stops one drag from turning twice.
-				Vector2 currentMousePosition = Camera.main.ScreenToWorldPoint(Input.mousePosition) - initialMousePosition;
-				if (currentMousePosition.magnitude > configuration.Swipe && !swiped) {
+				Vector2 drag = Camera.main.ScreenToWorldPoint(Input.mousePosition) - initialMousePosition;
+				if (drag.magnitude > configuration.Swipe && !swiped) {
 					switch (room.exit)
 					{
 						case Room.Orientation.Top:
-							if (currentMousePosition.y > 0 && Mathf.Abs(currentMousePosition.y) > Mathf.Abs(currentMousePosition.x)) {
+							if (drag.y > 0 && Mathf.Abs(drag.y) > Mathf.Abs(drag.x)) {
 								direction = up;
 								swiped = true;
 							}
 							break;
 						case Room.Orientation.Bottom:
-							if (currentMousePosition.y < 0 && Mathf.Abs(currentMousePosition.y) > Mathf.Abs(currentMousePosition.x)) {
+							if (drag.y < 0 && Mathf.Abs(drag.y) > Mathf.Abs(drag.x)) {
 								direction = down;
 								swiped = true;
 							}
 							break;
 						case Room.Orientation.Left:
-							if (currentMousePosition.x < 0 && Mathf.Abs(currentMousePosition.x) > Mathf.Abs(currentMousePosition.y)) {
+							if (drag.x < 0 && Mathf.Abs(drag.x) > Mathf.Abs(drag.y)) {
 								direction = left;
 								swiped = true;
 							}
 							break;
 						case Room.Orientation.Right:
-							if (currentMousePosition.x > 0 && Mathf.Abs(currentMousePosition.x) > Mathf.Abs(currentMousePosition.y)) {
+							if (drag.x > 0 && Mathf.Abs(drag.x) > Mathf.Abs(drag.y)) {
 								direction = right;
 								swiped = true;
 							}
