@@ -46,7 +46,6 @@ public class Social : Singleton<Social>
 		shareCamera.clearFlags = Camera.main.clearFlags;
 		shareCamera.enabled = false;
 		shareCamera.targetTexture = renderTexture;
-		shareCamera.enabled = false;
 	}
 
 	public void Rate()
